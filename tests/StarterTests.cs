@@ -26,8 +26,13 @@ namespace iwb.OpenSTAGEStarter.Tests
 
         public void Dispose()
         {
-            if (Directory.Exists(Store))
-                Directory.Delete(Store, true);
+            DeleteStore(Store);
+        }
+
+        private static void DeleteStore(string store)
+        {
+            if (Directory.Exists(store))
+                Directory.Delete(store, true);
         }
 
         [Fact]
@@ -83,8 +88,7 @@ namespace iwb.OpenSTAGEStarter.Tests
             string root = Path.GetFullPath(Path.Combine(bin, "..", "..", "..", ".."));
             string log = Path.Combine(bin, "started.log");
             File.Delete(log);
-            if (Directory.Exists(Path.Combine(root, Store)))
-                Directory.Delete(Path.Combine(root, Store), true);
+            DeleteStore(Path.Combine(root, Store));
             ProcessStartInfo info = new ProcessStartInfo("mono", "\"" + Path.Combine(bin, "Starter.exe") + "\" \"--open sample\"");
             info.UseShellExecute = false;
             info.WorkingDirectory = root;

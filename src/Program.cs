@@ -16,12 +16,11 @@ namespace iwb.OpenSTAGEStarter
         [STAThread]
         static void Main()
         {
-            System.Threading.Thread.CurrentThread.CurrentUICulture = CultureInfo.InvariantCulture;
-            System.Threading.Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
+            Thread.CurrentThread.CurrentUICulture = CultureInfo.InvariantCulture;
+            Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
             
             // Prevent UI Crash
-            var cd = AppDomain.CurrentDomain;
-            cd.UnhandledException += TopLevelErrorHandler;
+            AppDomain.CurrentDomain.UnhandledException += TopLevelErrorHandler;
 
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);

@@ -25,7 +25,6 @@ namespace iwb.OpenSTAGEStarter
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
             
-            Application.EnableVisualStyles();
             Application.DoEvents();
             
             if (!IsInstallDSPD())
